@@ -255,6 +255,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                 string str7 = DateTime.Now.ToString() + "\tAverage processing time per call :\t" + num3;
                 m_timerMsgList.Add(str6);
                 m_timerMsgList.Add(str7);
+                WriteMessagesToFile();
             }
         }
 
@@ -332,6 +333,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                 string str7 = DateTime.Now.ToString() + "\tAverage processing time per call :\t" + num3;
                 m_timerMsgList.Add(str6);
                 m_timerMsgList.Add(str7);
+                WriteMessagesToFile();
             }
         }
 
@@ -1442,11 +1444,11 @@ namespace ControlDesk.BusNavigatorInterfacesCD
         }
 
         /// <summary>
-        /// Despite its name, this returns the acquisition's ServerForSDFFileFound value unchanged.
+        /// The negation of the acquisition's ServerForSDFFileFound value.
         /// </summary>
         bool IControlDeskMonitoringDAQ.ServerForSDFFileNotFound
         {
-            get { return m_MonitoringDAQInternal_COM.ServerForSDFFileFound; }
+            get { return !m_MonitoringDAQInternal_COM.ServerForSDFFileFound; }
         }
 
         /// <summary>

@@ -349,8 +349,8 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                     l_ArrMessageStruct = new DAQMonitoringMsg[l_iNumberOfMessages];
                     bStatus = ParseDAQData(aProtocolType,
                         l_iNumberOfMessages,
-                        l_objTimestamps,
                         l_objMsgID,
+                        l_objTimestamps,
                         l_objMsgService,
                         l_objMsgData1,
                         l_objMsgData2,
