@@ -1,0 +1,108 @@
+// The host's part: sets up both buses with one client each, puts the frames of a text file on the
+// stand-ins' buses, stops monitoring and prints what the clients received.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using ControlDesk.BusNavigatorInterfacesCD;
+using dSPACE.BusNavigator.Automation;
+using dSPACE.BusNavigator.Automation.Internal;
+using dSPACE.BusNavigator.Internal;
+using dSPACE.DSCANMonitorDAQLib;
+using dSPACE.DSLINMonitorDAQLib;
+
+BusNavigatorMonitoringDaqCD daq = new BusNavigatorMonitoringDaqCD();
+IControlDeskMonitoringDAQ host = daq;
+IBnDAQMonitoring monitoring = daq;
+ValueStore store = new ValueStore();
+store.Add("\"CAN\"/\"Enable\"", 0);
+store.Add("\"LIN\"/\"Enable\"", 0);
+host.InitMonitoringDAQ_CAN(store);
+host.InitMonitoringDAQ_LIN(store);
+host.SDFFilePath_CAN = "can.sdf";
+host.SDFFilePath_LIN = "lin.sdf";
+
+List<PrintingClient> clients = new List<PrintingClient>();
+foreach (ProtocolType bus in new[] { ProtocolType.CAN, ProtocolType.LIN })
+{
+    host.SetMonitoringVariables(bus, new[] { bus + "/ID" }, new[] { bus + "/Service" }, new[] { bus + "/Data1" }, new[] { bus + "/Data2" });
+    monitoring.SetRTMonitoringOptions(new BnRTMonitoringOptions { ProtocolType = bus, RingBufferType = RingBufferType.RecordCountBased, RingBufferSize = 1000 });
+}
+foreach (BusType bus in new[] { BusType.CAN, BusType.LIN })
+{
+    BnMonitoringConfig config = new BnMonitoringConfig
+    {
+        BusType = bus,
+        HostServiceId = 1,
+        ControllerEnablePath = new[] { bus + "/Enable" },
+        MonitoringID = new[] { bus + "/ID" },
+        MonitoringService = new[] { bus + "/Service" },
+        MonitoringData1 = new[] { bus + "/Data1" },
+        MonitoringData2 = new[] { bus + "/Data2" },
+    };
+    PrintingClient client = new PrintingClient(bus);
+    monitoring.AddMonitoringClient(config, client);
+    monitoring.StartMonitoring(config, client, new BnMonitoringInfos(), new BnMonitoringInfos());
+    clients.Add(client);
+}
+monitoring.MonitoringConfigurationChanged();
+
+foreach (string line in File.ReadAllLines(args[0]))
+{
+    string[] f = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+    if (f.Length == 0)
+    {
+        continue;
+    }
+    double timestamp = double.Parse(f[2], CultureInfo.InvariantCulture);
+    if (f[0] == "CAN")
+    {
+        DSCANMMMonitorDAQClass.Receive(Number(f[1]), timestamp, Number(f[3]), Number(f[4]), Number(f[5]));
+    }
+    else
+    {
+        DSLINMMMonitorDAQClass.Receive(Number(f[1]), timestamp, Number(f[3]), Number(f[4]), Number(f[5]));
+    }
+}
+
+foreach (PrintingClient client in clients)
+{
+    monitoring.StopMonitoring(client);
+}
+monitoring.MonitoringConfigurationChanged();
+foreach (string path in new[] { "\"CAN\"/\"Enable\"", "\"LIN\"/\"Enable\"" })
+{
+    store.ReadValue(out object value, path);
+    Console.WriteLine("{0} = {1}", path, value);
+}
+
+static uint Number(string text)
+{
+    return text.StartsWith("0x") ? Convert.ToUInt32(text.Substring(2), 16) : uint.Parse(text);
+}
+
+/// <summary>
+/// Prints each message as it arrives; the library calls it on its timer threads.
+/// </summary>
+class PrintingClient : IBnMonitoringClient
+{
+    private readonly BusType m_BusType;
+
+    public PrintingClient(BusType a_BusType)
+    {
+        m_BusType = a_BusType;
+    }
+
+    public void OnNewMessages(List<IBnDAQMonitoringMsg> Messages)
+    {
+        lock (Console.Out)
+        {
+            foreach (IBnDAQMonitoringMsg m in Messages)
+            {
+                Console.WriteLine("{0} client: {1} FrameID 0x{2:X} t={3} dt={4} {5} controller {6} DLC {7} {8} error {9} status [{10}] LIN event {11}/{12}",
+                    m_BusType, m.BusType, m.FrameID, m.Timestamp, m.DeltaTime, m.Direction, m.CANUniqueId, m.DLC, m.TypeOfFrame,
+                    m.ErrorInFrame, string.Join(",", m.StatusOfFrame), m.LINEventID, m.LINEventSubID);
+            }
+        }
+    }
+}
