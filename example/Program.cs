@@ -40,7 +40,7 @@ foreach (BusType bus in new[] { BusType.CAN, BusType.LIN })
         MonitoringData1 = new[] { bus + "/Data1" },
         MonitoringData2 = new[] { bus + "/Data2" },
     };
-    PrintingClient client = new PrintingClient(bus);
+    PrintingClient client = new PrintingClient();
     monitoring.AddMonitoringClient(config, client);
     monitoring.StartMonitoring(config, client, new BnMonitoringInfos(), new BnMonitoringInfos());
     clients.Add(client);
@@ -86,21 +86,14 @@ static uint Number(string text)
 /// </summary>
 class PrintingClient : IBnMonitoringClient
 {
-    private readonly BusType m_BusType;
-
-    public PrintingClient(BusType a_BusType)
-    {
-        m_BusType = a_BusType;
-    }
-
     public void OnNewMessages(List<IBnDAQMonitoringMsg> Messages)
     {
         lock (Console.Out)
         {
             foreach (IBnDAQMonitoringMsg m in Messages)
             {
-                Console.WriteLine("{0} client: {1} FrameID 0x{2:X} t={3} dt={4} {5} controller {6} DLC {7} {8} error {9} status [{10}] LIN event {11}/{12}",
-                    m_BusType, m.BusType, m.FrameID, m.Timestamp, m.DeltaTime, m.Direction, m.CANUniqueId, m.DLC, m.TypeOfFrame,
+                Console.WriteLine("{0} FrameID 0x{1:X} t={2} dt={3} {4} controller {5} DLC {6} {7} error {8} status [{9}] LIN event {10}/{11}",
+                    m.BusType, m.FrameID, m.Timestamp, m.DeltaTime, m.Direction, m.CANUniqueId, m.DLC, m.TypeOfFrame,
                     m.ErrorInFrame, string.Join(",", m.StatusOfFrame), m.LINEventID, m.LINEventSubID);
             }
         }
