@@ -49,19 +49,19 @@ monitoring.MonitoringConfigurationChanged();
 
 foreach (string line in File.ReadAllLines(args[0]))
 {
-    string[] f = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-    if (f.Length == 0)
+    string[] fields = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+    if (fields.Length == 0)
     {
         continue;
     }
-    double timestamp = double.Parse(f[2], CultureInfo.InvariantCulture);
-    if (f[0] == "CAN")
+    double timestamp = double.Parse(fields[2], CultureInfo.InvariantCulture);
+    if (fields[0] == "CAN")
     {
-        DSCANMMMonitorDAQClass.Receive(Number(f[1]), timestamp, Number(f[3]), Number(f[4]), Number(f[5]));
+        DSCANMMMonitorDAQClass.Receive(Number(fields[1]), timestamp, Number(fields[3]), Number(fields[4]), Number(fields[5]));
     }
     else
     {
-        DSLINMMMonitorDAQClass.Receive(Number(f[1]), timestamp, Number(f[3]), Number(f[4]), Number(f[5]));
+        DSLINMMMonitorDAQClass.Receive(Number(fields[1]), timestamp, Number(fields[3]), Number(fields[4]), Number(fields[5]));
     }
 }
 
