@@ -791,7 +791,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                 return false;
             }
             // If SetMonitoringOptions returns false, the whole block is skipped and the method
-            // still returns true. Only a failed PrepareForMonitoring reports false.
+            // returns false, as it does for a failed PrepareForMonitoring.
             if (m_MonitoringDAQInternal_COM.SetMonitoringOptions((int)m_CANMonitoringOptions.RingBufferSize, m_CANMonitoringOptions.StartMonitoringOnDAQ, false, false))
             {
                 int index;
@@ -846,6 +846,10 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                     return false;
                 }
             }
+            else
+            {
+                return false;
+            }
             return true;
         }
 
@@ -866,7 +870,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
             {
                 return false;
             }
-            // As for CAN, a false result here skips the preparation block but still returns true.
+            // As for CAN, a false result here skips the preparation block and returns false.
             if (m_MonitoringDAQInternal_COM_LIN.SetMonitoringOptions((int)m_LINMonitoringOptions.RingBufferSize, m_LINMonitoringOptions.StartMonitoringOnDAQ, false, false))
             {
                 int index;
@@ -911,6 +915,10 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                 {
                     return false;
                 }
+            }
+            else
+            {
+                return false;
             }
             return true;
         }

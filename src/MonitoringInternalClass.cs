@@ -186,8 +186,9 @@ namespace ControlDesk.BusNavigatorInterfacesCD
             return FlushCANMessageQueue() && FlushLINMessageQueue();
         }
         /// <summary>
-        /// Monitor locks are reentrant, so the callback can take CANLocker again on this thread
-        /// while the loop holds it. The lock keeps new CAN frames out until the queue is empty.
+        /// Monitor locks are reentrant, so the callback can take GlobalLocker again on this thread
+        /// while the loop holds it. The lock keeps fetches, and so new frames, out until the queue
+        /// is empty, and it is taken before the queue locks, in the order that a fetch takes them.
         /// Exceptions are swallowed and the result is always true.
         /// </summary>
         public bool FlushCANMessageQueue()
@@ -196,7 +197,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
             ElapsedEventArgs l_objElapsedEventArgs = null;
             try
             {
-                lock (CANLocker)
+                lock (GlobalLocker)
                 {
                     while (m_CANMessageQueue.Count > 0)
                     {
@@ -216,7 +217,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
             ElapsedEventArgs l_objElapsedEventArgs = null;
             try
             {
-                lock (LINLocker)
+                lock (GlobalLocker)
                 {
                     while (m_LINMessageQueue.Count > 0)
                     {

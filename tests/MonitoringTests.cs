@@ -127,6 +127,29 @@ namespace MonitoringDaq.Tests
             return new BnMonitoringInfos(new BnMonitoringInfo { MinId = minId, MaxId = maxId, MsgDirection = direction, UniqueID = controller });
         }
 
+        /// <summary>
+        /// The CAN stand-in, but it can refuse the monitoring options and hold a fetch until
+        /// released.
+        /// </summary>
+        private class HeldDAQ : DSCANMMMonitorDAQClass, IMonitoringDAQInternal_COM
+        {
+            public bool m_RefuseOptions;
+            public readonly ManualResetEventSlim m_Fetching = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim m_Release = new ManualResetEventSlim(true);
+
+            public new bool SetMonitoringOptions(int RingBufferSize, bool StartMonitoringOnDAQ, bool Reserved1, bool Reserved2)
+            {
+                return !m_RefuseOptions && base.SetMonitoringOptions(RingBufferSize, StartMonitoringOnDAQ, Reserved1, Reserved2);
+            }
+
+            public new bool GetNewMessages(out int NumberOfMessages, out object MsgID, out object Timestamps, out object MsgService, out object MsgData1, out object MsgData2)
+            {
+                m_Fetching.Set();
+                m_Release.Wait();
+                return base.GetNewMessages(out NumberOfMessages, out MsgID, out Timestamps, out MsgService, out MsgData1, out MsgData2);
+            }
+        }
+
         private int EnableValue()
         {
             m_Store.ReadValue(out object value, CAN_ENABLE);
@@ -144,6 +167,16 @@ namespace MonitoringDaq.Tests
             Assert.False(Host.MonitoringIsPrepared_LIN);
             Assert.True(Monitoring.AddMonitoringClient(Config(BusType.LIN), new Client()));
             Assert.True(Host.MonitoringIsPrepared_LIN);
+        }
+
+        [Fact]
+        public void RefusedOptions_LeaveMonitoringUnstarted()
+        {
+            BusNavigatorMonitoringDaqCD.m_MonitoringDAQInternal_COM = new HeldDAQ { m_RefuseOptions = true };
+            SetUpBus(ProtocolType.CAN, synchronize: true);
+            StartClient(BusType.CAN);
+            Monitoring.MonitoringConfigurationChanged();
+            Assert.DoesNotContain(BusNavigatorMonitoringDaqCD.m_timerMsgList, line => line.Contains("CAN Monitoring stopwatch started"));
         }
 
         [Fact]
@@ -350,6 +383,29 @@ namespace MonitoringDaq.Tests
             Assert.Equal(new[] { 2.0, 4.0 }, blockDirectional.WaitFor(0).ConvertAll(m => m.Timestamp));
             Assert.Equal(new[] { 1.0, 2.0 }, blockRange.WaitFor(0).ConvertAll(m => m.Timestamp));
             Assert.Empty(blockAll.WaitFor(0));
+        }
+
+        [Fact]
+        public void FlushWhileAFetchWaitsForTheDevice_BothFinish()
+        {
+            // One frame waits in the queue while a second fetch holds the device; a flush then
+            // starts before the device hands the second frame over.
+            HeldDAQ daq = new HeldDAQ();
+            BusNavigatorMonitoringDaqCD.m_MonitoringDAQInternal_COM = daq;
+            DSCANMMMonitorDAQClass.Receive(0x10, 1.0, 0x20010, 0, 0);
+            BusNavigatorMonitoringDaqCD.m_MonitoringDAQInternal_dNET.OnCompleteCANDAQDataFetch();
+            daq.m_Release.Reset();
+            DSCANMMMonitorDAQClass.Receive(0x10, 2.0, 0x20010, 0, 0);
+            Thread fetch = new Thread(() => BusNavigatorMonitoringDaqCD.m_MonitoringDAQInternal_dNET.OnCompleteCANDAQDataFetch()) { IsBackground = true };
+            Thread flush = new Thread(() => BusNavigatorMonitoringDaqCD.m_MonitoringInternalClass.FlushMessageQueue()) { IsBackground = true };
+            daq.m_Fetching.Reset();
+            fetch.Start();
+            daq.m_Fetching.Wait();
+            flush.Start();
+            Thread.Sleep(200);
+            daq.m_Release.Set();
+            Assert.True(fetch.Join(5000));
+            Assert.True(flush.Join(5000));
         }
 
         [Fact]
