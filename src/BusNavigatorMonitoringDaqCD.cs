@@ -460,8 +460,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
         {
             bool flag = false;
             // A client must be registered, and at least one of the filter collections must be
-            // given. A null collection that passes this check makes the matching loop throw, and
-            // the method returns false.
+            // given. The other one may be null, and then adds no filters.
             if (((MonitoringClient == null) || (m_MonitoringClients.Count < 1)) || ((MonitoringPassInfos == null) && (MonitoringBlockInfos == null)))
             {
                 return false;
@@ -484,7 +483,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                         MonitoringClientWrapper.MonitoringConfig config = m_MonitoringClients[i].m_MonitoringConfig;
                         // Filters are appended, not replaced. Calling again without
                         // StopMonitoring, which clears them, piles up duplicates.
-                        for (int j = 0; j < MonitoringPassInfos.Count; j++)
+                        for (int j = 0; (MonitoringPassInfos != null) && (j < MonitoringPassInfos.Count); j++)
                         {
                             MonitoringClientWrapper.MonitoringConfig.MonitoringInfo item = new MonitoringClientWrapper.MonitoringConfig.MonitoringInfo();
                             item.m_MaxId = MonitoringPassInfos.Item(j).MaxId;
@@ -494,7 +493,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                             config.m_MonitoringPassInfos.Add(item);
                         }
                         config.m_MonitoringPassInfos.TrimExcess();
-                        for (int k = 0; k < MonitoringBlockInfos.Count; k++)
+                        for (int k = 0; (MonitoringBlockInfos != null) && (k < MonitoringBlockInfos.Count); k++)
                         {
                             MonitoringClientWrapper.MonitoringConfig.MonitoringInfo info2 = new MonitoringClientWrapper.MonitoringConfig.MonitoringInfo();
                             info2.m_MaxId = MonitoringBlockInfos.Item(k).MaxId;
@@ -1044,10 +1043,9 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                 {
                     m_CANMonitoringOptions.m_HostServiceId = MonitoringConfig.HostServiceId;
                     num = 0;
-                    // Every pass of this loop appends the whole incoming array again. With n
-                    // incoming entries, each array grows by n times n. For example, 3 entries add
-                    // 9.
-                    while (num < MonitoringConfig.MonitoringData1.GetLength(0))
+                    // The whole incoming arrays are appended once. A config with an empty
+                    // MonitoringData1 appends nothing.
+                    if (num < MonitoringConfig.MonitoringData1.GetLength(0))
                     {
                         List<string> list = new List<string>(m_CANMonitoringOptions.m_MonitoringData1);
                         list.AddRange(MonitoringConfig.MonitoringData1);
@@ -1162,9 +1160,8 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                 {
                     m_LINMonitoringOptions.m_HostServiceId = 30;
                     num = 0;
-                    // As for CAN, the body ignores num, so each array grows by the square of the
-                    // incoming count.
-                    while (num < MonitoringConfig.MonitoringData1.GetLength(0))
+                    // As for CAN, the incoming arrays are appended once.
+                    if (num < MonitoringConfig.MonitoringData1.GetLength(0))
                     {
                         List<string> list = new List<string>(m_LINMonitoringOptions.m_MonitoringData1);
                         list.AddRange(MonitoringConfig.MonitoringData1);

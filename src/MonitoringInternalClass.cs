@@ -888,9 +888,8 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                         MonitoringClientWrapper.MonitoringConfig.MonitoringInfo obj_MonitoringInfo = BusNavigatorMonitoringDaqCD.m_MonitoringClients[MonitoringClientsCounter].m_MonitoringConfig.m_MonitoringBlockInfos[i];
                         if (obj_MonitoringInfo.m_MsgDirection == Direction.Sending || obj_MonitoringInfo.m_MsgDirection == Direction.Receiving)
                         {
-                            // A block rule first drops every frame not on its own controller, then
-                            // drops the frames in its range and direction.
-                            BusNavigatorMonitoringDaqCD.m_MonitoringClients[MonitoringClientsCounter].m_DAQMonitoringMsg.RemoveAll(m => m.CANUniqueId != obj_MonitoringInfo.m_UniqueID);
+                            // A block rule drops the frames of its own controller in its range and
+                            // direction.
                             BusNavigatorMonitoringDaqCD.m_MonitoringClients[MonitoringClientsCounter].m_DAQMonitoringMsg.RemoveAll(m => (m.FrameID >= obj_MonitoringInfo.m_MinId) && (m.FrameID <= obj_MonitoringInfo.m_MaxId) && (m.Direction == obj_MonitoringInfo.m_MsgDirection) && (m.CANUniqueId == obj_MonitoringInfo.m_UniqueID));
                         }
                         else if (obj_MonitoringInfo.m_MsgDirection == Direction.Both)
@@ -902,7 +901,6 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                                 BusNavigatorMonitoringDaqCD.m_MonitoringClients[MonitoringClientsCounter].m_DAQMonitoringMsg.Clear();
                                 break;
                             }
-                            BusNavigatorMonitoringDaqCD.m_MonitoringClients[MonitoringClientsCounter].m_DAQMonitoringMsg.RemoveAll(m => m.CANUniqueId != obj_MonitoringInfo.m_UniqueID);
                             BusNavigatorMonitoringDaqCD.m_MonitoringClients[MonitoringClientsCounter].m_DAQMonitoringMsg.RemoveAll(m => (m.FrameID >= obj_MonitoringInfo.m_MinId) && (m.FrameID <= obj_MonitoringInfo.m_MaxId) && (m.CANUniqueId == obj_MonitoringInfo.m_UniqueID));
                         }
                     }

@@ -117,7 +117,7 @@ namespace MonitoringDaq.Tests
             BnMonitoringConfig config = Config(bus);
             Client client = new Client();
             Assert.True(Monitoring.AddMonitoringClient(config, client));
-            Assert.True(Monitoring.StartMonitoring(config, client, pass ?? new BnMonitoringInfos(), block ?? new BnMonitoringInfos()));
+            Assert.True(Monitoring.StartMonitoring(config, client, pass ?? new BnMonitoringInfos(), block));
             m_Clients.Add(client);
             return client;
         }
@@ -380,8 +380,8 @@ namespace MonitoringDaq.Tests
             Assert.Equal(new[] { 3.0 }, anyIdOnController.WaitFor(0).ConvertAll(m => m.Timestamp));
             Assert.Equal(new[] { 1.0, 2.0, 3.0, 4.0 }, anyIdAnyController.WaitFor(0).ConvertAll(m => m.Timestamp));
             Assert.Equal(new[] { 1.0, 2.0 }, range.WaitFor(0).ConvertAll(m => m.Timestamp));
-            Assert.Equal(new[] { 2.0, 4.0 }, blockDirectional.WaitFor(0).ConvertAll(m => m.Timestamp));
-            Assert.Equal(new[] { 1.0, 2.0 }, blockRange.WaitFor(0).ConvertAll(m => m.Timestamp));
+            Assert.Equal(new[] { 2.0, 3.0, 4.0 }, blockDirectional.WaitFor(0).ConvertAll(m => m.Timestamp));
+            Assert.Equal(new[] { 1.0, 2.0, 3.0 }, blockRange.WaitFor(0).ConvertAll(m => m.Timestamp));
             Assert.Empty(blockAll.WaitFor(0));
         }
 
@@ -406,6 +406,24 @@ namespace MonitoringDaq.Tests
             daq.m_Release.Set();
             Assert.True(fetch.Join(5000));
             Assert.True(flush.Join(5000));
+        }
+
+        [Theory]
+        [InlineData(BusType.CAN)]
+        [InlineData(BusType.LIN)]
+        public void ClientWithSeveralNewNames_AppendsEachNameOnce(BusType bus)
+        {
+            SetUpBus((ProtocolType)bus);
+            StartClient(bus);
+            BnMonitoringConfig config = Config(bus);
+            config.MonitoringID = new[] { bus + "/ID2", bus + "/ID3" };
+            config.MonitoringService = new[] { bus + "/Service2", bus + "/Service3" };
+            config.MonitoringData1 = new[] { bus + "/Data1_2", bus + "/Data1_3" };
+            config.MonitoringData2 = new[] { bus + "/Data2_2", bus + "/Data2_3" };
+            Assert.True(Monitoring.AddMonitoringClient(config, new Client()));
+            MonitoringOptions options = (bus == BusType.CAN) ? BusNavigatorMonitoringDaqCD.m_CANMonitoringOptions : BusNavigatorMonitoringDaqCD.m_LINMonitoringOptions;
+            Assert.Equal(new[] { "ID", "ID2", "ID3" }, Array.ConvertAll(options.m_MonitoringID, name => name.Replace("\"", "").Substring(4)));
+            Assert.Equal(3, options.m_MonitoringData1.Length);
         }
 
         [Fact]
