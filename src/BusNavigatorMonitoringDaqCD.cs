@@ -690,9 +690,9 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                     // Marking the options as changed forces preparation on the new object, because
                     // it holds no settings yet.
                     m_CANMonitoringOptionsChanged = true;
-                    // Reset runs for clients of both buses and writes 0 to every enable path, not
-                    // just the CAN ones.
-                    OnStopBusMonitoring_Internal();
+                    // Reset runs for the CAN clients only and writes 0 to each of their enable
+                    // paths.
+                    OnStopBusMonitoring_Internal(BusType.CAN);
                     if (!m_MonitoringDAQInternal_COM.MonitoringIsRunning && m_CANMonitoringOptionsChanged)
                     {
                         PrepareForCANMonitoring();
@@ -726,7 +726,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                     m_DSLINMonitoringDAQ.Init();
                     m_DSLINMonitoringDAQ.SetBusMonitorWrapper(m_MonitoringInternalClass);
                     m_LINMonitoringOptionsChanged = true;
-                    OnStopBusMonitoring_Internal();
+                    OnStopBusMonitoring_Internal(BusType.LIN);
                     if (!m_MonitoringDAQInternal_COM_LIN.MonitoringIsRunning && m_LINMonitoringOptionsChanged)
                     {
                         PrepareForLINMonitoring();
@@ -1246,13 +1246,17 @@ namespace ControlDesk.BusNavigatorInterfacesCD
         }
 
         /// <summary>
-        /// Every client is marked idle, and every controller-enable counter it uses is written to
-        /// 0. Counts taken by StartMonitoring are dropped instead of being decremented.
+        /// Every client of the bus is marked idle, and every controller-enable counter it uses is
+        /// written to 0. Counts taken by StartMonitoring are dropped instead of being decremented.
         /// </summary>
-        private static void OnStopBusMonitoring_Internal()
+        private static void OnStopBusMonitoring_Internal(BusType a_BusType)
         {
             for (int i = 0; i < m_MonitoringClients.Count; i++)
             {
+                if (m_MonitoringClients[i].m_BusType != a_BusType)
+                {
+                    continue;
+                }
                 m_MonitoringClients[i].m_ToBeMonitored = false;
                 m_MonitoringClients[i].m_CurrentlyMonitored = false;
                 for (int j = 0; j < m_MonitoringClients[i].m_MonitoringConfig.m_ControllerEnablePath.Length; j++)

@@ -48,10 +48,9 @@ namespace ControlDesk.BusNavigatorInterfacesCD
         internal static long totalNoOfCalls = 0;
         internal static long totalNoOfMsgsPorted = 0;
         /// <summary>
-        /// Stopwatch.Frequency is a long, so this divides as integers before the conversion to
-        /// double. With a 10,000,000 Hz counter it gives 10 ticks per microsecond.
+        /// With a 10,000,000 Hz counter it gives 10 ticks per microsecond.
         /// </summary>
-        internal static double ticksPerMicrosec = Stopwatch.Frequency / 1000000;
+        internal static double ticksPerMicrosec = Stopwatch.Frequency / 1000000.0;
         /// <summary>
         /// Wires the callback timer and prepares the retrieval timers, but starts none of them.
         /// Delivery begins only through StartCANLINRetrievalTimers.
@@ -491,7 +490,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
             for (int nMessages = 0; nMessages < l_iNumberOfMessages; nMessages++)
             {
                 success = false;
-                for (int nPrevMessages = 0; nPrevMessages < previousMsgsCount; nPrevMessages++)
+                for (int nPrevMessages = 0; nPrevMessages < previousMsgListToUpdate.Count; nPrevMessages++)
                 {
                     if ((previousMsgListToUpdate[nPrevMessages].m_ID == l_ArrMessageStruct[nMessages].FrameID) && (previousMsgListToUpdate[nPrevMessages].m_ControllerID == l_ArrMessageStruct[nMessages].CANUniqueId))
                     {
