@@ -435,7 +435,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                 {
                     SetMonitoringOptions_Internal(MonitoringOption, ref m_LINMonitoringOptions, ref m_LINMonitoringOptionsChanged);
                     // LIN always uses the fixed host service id, whatever the options supplied.
-                    m_LINMonitoringOptions.m_HostServiceId = 30;
+                    m_LINMonitoringOptions.m_HostServiceId = LIN_HOSTSERVICEID;
                 }
                 // Synchronizing either bus with global time forces both buses to prepare again on
                 // the next configuration change.
@@ -942,9 +942,9 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                     xxxMonitoringOptionsChanged = true;
                 }
             }
-            else if ((MonitoringOption.RingBufferType == RingBufferType.TimeBased) && ((((double)MonitoringOption.RingBufferTime) * 4000.0) != xxxMonitoringOptions.RingBufferSize))
+            else if ((MonitoringOption.RingBufferType == RingBufferType.TimeBased) && ((((double)MonitoringOption.RingBufferTime) * RECORDS_PER_SEC) != xxxMonitoringOptions.RingBufferSize))
             {
-                xxxMonitoringOptions.RingBufferSize = (uint)(MonitoringOption.RingBufferTime * 4000.0);
+                xxxMonitoringOptions.RingBufferSize = (uint)(MonitoringOption.RingBufferTime * RECORDS_PER_SEC);
                 xxxMonitoringOptionsChanged = true;
             }
         }
@@ -1076,10 +1076,10 @@ namespace ControlDesk.BusNavigatorInterfacesCD
         {
             int num;
             // Same empty-options rule as for CAN, but the LIN host service id is always the fixed
-            // LIN_HOSTSERVICEID (30), whatever the config says.
+            // LIN_HOSTSERVICEID, whatever the config says.
             if ((((m_LINMonitoringOptions.m_HostServiceId == -1) || (m_LINMonitoringOptions.m_MonitoringData1 == null)) || (m_LINMonitoringOptions.m_MonitoringData2 == null)) || (((m_LINMonitoringOptions.m_MonitoringID == null) || (m_LINMonitoringOptions.m_MonitoringService == null)) || (m_LINMonitoringOptions.RingBufferSize == uint.MaxValue)))
             {
-                m_LINMonitoringOptions.m_HostServiceId = 30;
+                m_LINMonitoringOptions.m_HostServiceId = LIN_HOSTSERVICEID;
                 num = 0;
                 while (num < MonitoringConfig.MonitoringData1.GetLength(0))
                 {
@@ -1154,11 +1154,11 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                         }
                     }
                 }
-                // 0x1e is 30, the fixed LIN host service id. Any mismatch, or any array with no
-                // overlap, appends the incoming names.
-                if (((m_LINMonitoringOptions.m_HostServiceId != 0x1e) || !flag) || (!flag2 || !flag3 || !flag4))
+                // A host service id other than the fixed LIN one, or any array with no overlap,
+                // appends the incoming names.
+                if (((m_LINMonitoringOptions.m_HostServiceId != LIN_HOSTSERVICEID) || !flag) || (!flag2 || !flag3 || !flag4))
                 {
-                    m_LINMonitoringOptions.m_HostServiceId = 30;
+                    m_LINMonitoringOptions.m_HostServiceId = LIN_HOSTSERVICEID;
                     num = 0;
                     // As for CAN, the incoming arrays are appended once.
                     if (num < MonitoringConfig.MonitoringData1.GetLength(0))
@@ -1198,8 +1198,8 @@ namespace ControlDesk.BusNavigatorInterfacesCD
             }
             else if (MonitoringConfig.BusType == BusType.LIN)
             {
-                // LIN clients always record host service id 30, matching the shared LIN options.
-                obj_MonitoringConfig.m_HostServiceId = 30;
+                // LIN clients always record LIN_HOSTSERVICEID, matching the shared LIN options.
+                obj_MonitoringConfig.m_HostServiceId = LIN_HOSTSERVICEID;
             }
             obj_MonitoringConfig.m_MonitoringData1 = MonitoringConfig.MonitoringData1;
             obj_MonitoringConfig.m_MonitoringData2 = MonitoringConfig.MonitoringData2;
