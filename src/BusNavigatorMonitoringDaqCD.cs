@@ -196,16 +196,16 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                     m_MonitoringClients[i].m_CurrentlyMonitored = m_MonitoringClients[i].m_ToBeMonitored;
                 }
             }
-            bool flag = false;
+            bool clientMonitored = false;
             for (int j = 0; j < m_MonitoringClients.Count; j++)
             {
                 if (m_MonitoringClients[j].m_BusType == BusType.CAN)
                 {
-                    flag |= m_MonitoringClients[j].m_CurrentlyMonitored;
+                    clientMonitored |= m_MonitoringClients[j].m_CurrentlyMonitored;
                 }
             }
             // Monitoring starts when at least one CAN client wants it, and stops when none do.
-            if (flag && !m_MonitoringDAQInternal_COM.MonitoringIsRunning)
+            if (clientMonitored && !m_MonitoringDAQInternal_COM.MonitoringIsRunning)
             {
                 // With StartMonitoringOnDAQ set, the acquisition starts monitoring itself. Only
                 // the retrieval timers and statistics start here.
@@ -224,10 +224,9 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                 MonitoringInternalClass.m_stopwatch.Start();
                 // Tab-separated header for the per-call timing rows, which are added elsewhere.
                 m_timerMsgList.Add(" \tOPERATION PERFORMED\tTIME ELAPSED (microsecs)\tPROCESSING TIME (microsecs)\tMESSAGES TRANSPORTED");
-                string item = DateTime.Now.ToString() + "\t------------------CAN Monitoring stopwatch started------------------";
-                m_timerMsgList.Add(item);
+                m_timerMsgList.Add(DateTime.Now.ToString() + "\t------------------CAN Monitoring stopwatch started------------------");
             }
-            else if (!flag && m_MonitoringDAQInternal_COM.MonitoringIsRunning)
+            else if (!clientMonitored && m_MonitoringDAQInternal_COM.MonitoringIsRunning)
             {
                 // Retrieval stops before monitoring stops. If StopMonitoring fails, retrieval is
                 // already halted, yet monitoring still counts as running.
@@ -237,24 +236,18 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                     return;
                 }
                 MonitoringInternalClass.m_stopwatch.Stop();
-                string str2 = DateTime.Now.ToString() + "\t------------------CAN Monitoring stopwatch stopped------------------";
-                m_timerMsgList.Add(str2);
+                m_timerMsgList.Add(DateTime.Now.ToString() + "\t------------------CAN Monitoring stopwatch stopped------------------");
                 m_timerMsgList.Add(" ");
                 m_timerMsgList.Add("RESULTS SUMMARY:");
-                string str3 = DateTime.Now.ToString() + "\tTotal no. of COM DAQ calls :\t" + MonitoringInternalClass.totalNoOfCalls;
-                string str4 = DateTime.Now.ToString() + "\tTotal no. of messages transported through all calls :\t" + MonitoringInternalClass.totalNoOfMsgsPorted;
-                string str5 = DateTime.Now.ToString() + "\tTotal processing time through all calls :\t" + MonitoringInternalClass.totalElapsedTimeDiff;
-                m_timerMsgList.Add(str3);
-                m_timerMsgList.Add(str4);
-                m_timerMsgList.Add(str5);
+                m_timerMsgList.Add(DateTime.Now.ToString() + "\tTotal no. of COM DAQ calls :\t" + MonitoringInternalClass.totalNoOfCalls);
+                m_timerMsgList.Add(DateTime.Now.ToString() + "\tTotal no. of messages transported through all calls :\t" + MonitoringInternalClass.totalNoOfMsgsPorted);
+                m_timerMsgList.Add(DateTime.Now.ToString() + "\tTotal processing time through all calls :\t" + MonitoringInternalClass.totalElapsedTimeDiff);
                 // Averages divide by counts that may be zero. With doubles, this gives NaN or
                 // Infinity rather than an exception.
-                double num3 = MonitoringInternalClass.totalElapsedTimeDiff / ((double)MonitoringInternalClass.totalNoOfCalls);
-                double num4 = MonitoringInternalClass.totalElapsedTimeDiff / ((double)MonitoringInternalClass.totalNoOfMsgsPorted);
-                string str6 = DateTime.Now.ToString() + "\tAverage processing time per message :\t" + num4;
-                string str7 = DateTime.Now.ToString() + "\tAverage processing time per call :\t" + num3;
-                m_timerMsgList.Add(str6);
-                m_timerMsgList.Add(str7);
+                double averagePerCall = MonitoringInternalClass.totalElapsedTimeDiff / MonitoringInternalClass.totalNoOfCalls;
+                double averagePerMessage = MonitoringInternalClass.totalElapsedTimeDiff / MonitoringInternalClass.totalNoOfMsgsPorted;
+                m_timerMsgList.Add(DateTime.Now.ToString() + "\tAverage processing time per message :\t" + averagePerMessage);
+                m_timerMsgList.Add(DateTime.Now.ToString() + "\tAverage processing time per call :\t" + averagePerCall);
                 WriteMessagesToFile();
             }
         }
@@ -280,15 +273,15 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                     m_MonitoringClients[i].m_CurrentlyMonitored = m_MonitoringClients[i].m_ToBeMonitored;
                 }
             }
-            bool flag = false;
+            bool clientMonitored = false;
             for (int j = 0; j < m_MonitoringClients.Count; j++)
             {
                 if (m_MonitoringClients[j].m_BusType == BusType.LIN)
                 {
-                    flag |= m_MonitoringClients[j].m_CurrentlyMonitored;
+                    clientMonitored |= m_MonitoringClients[j].m_CurrentlyMonitored;
                 }
             }
-            if (flag && !m_MonitoringDAQInternal_COM_LIN.MonitoringIsRunning)
+            if (clientMonitored && !m_MonitoringDAQInternal_COM_LIN.MonitoringIsRunning)
             {
                 // StartMonitoringOnDAQ leaves the starting to the acquisition. The timer list and
                 // stopwatch are shared with CAN.
@@ -304,10 +297,9 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                 MonitoringInternalClass.totalNoOfMsgsPorted = 0L;
                 MonitoringInternalClass.m_stopwatch.Start();
                 m_timerMsgList.Add(" \tOPERATION PERFORMED\tTIME ELAPSED (microsecs)\tPROCESSING TIME (microsecs)\tMESSAGES TRANSPORTED");
-                string item = DateTime.Now.ToString() + "\t------------------LIN Monitoring stopwatch started------------------";
-                m_timerMsgList.Add(item);
+                m_timerMsgList.Add(DateTime.Now.ToString() + "\t------------------LIN Monitoring stopwatch started------------------");
             }
-            else if (!flag && m_MonitoringDAQInternal_COM_LIN.MonitoringIsRunning)
+            else if (!clientMonitored && m_MonitoringDAQInternal_COM_LIN.MonitoringIsRunning)
             {
                 // Retrieval stops before monitoring stops, as for CAN.
                 m_MonitoringInternalClass.StopMessagesRetrieval(false, true);
@@ -316,23 +308,17 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                     return;
                 }
                 MonitoringInternalClass.m_stopwatch.Stop();
-                string str2 = DateTime.Now.ToString() + "\t------------------LIN Monitoring stopwatch stopped------------------";
-                m_timerMsgList.Add(str2);
+                m_timerMsgList.Add(DateTime.Now.ToString() + "\t------------------LIN Monitoring stopwatch stopped------------------");
                 m_timerMsgList.Add(" ");
                 m_timerMsgList.Add("RESULTS SUMMARY:");
-                string str3 = DateTime.Now.ToString() + "\tTotal no. of COM DAQ calls :\t" + MonitoringInternalClass.totalNoOfCalls;
-                string str4 = DateTime.Now.ToString() + "\tTotal no. of messages transported through all calls :\t" + MonitoringInternalClass.totalNoOfMsgsPorted;
-                string str5 = DateTime.Now.ToString() + "\tTotal processing time through all calls :\t" + MonitoringInternalClass.totalElapsedTimeDiff;
-                m_timerMsgList.Add(str3);
-                m_timerMsgList.Add(str4);
-                m_timerMsgList.Add(str5);
+                m_timerMsgList.Add(DateTime.Now.ToString() + "\tTotal no. of COM DAQ calls :\t" + MonitoringInternalClass.totalNoOfCalls);
+                m_timerMsgList.Add(DateTime.Now.ToString() + "\tTotal no. of messages transported through all calls :\t" + MonitoringInternalClass.totalNoOfMsgsPorted);
+                m_timerMsgList.Add(DateTime.Now.ToString() + "\tTotal processing time through all calls :\t" + MonitoringInternalClass.totalElapsedTimeDiff);
                 // Averages can be NaN or Infinity when no calls or messages were counted.
-                double num3 = MonitoringInternalClass.totalElapsedTimeDiff / ((double)MonitoringInternalClass.totalNoOfCalls);
-                double num4 = MonitoringInternalClass.totalElapsedTimeDiff / ((double)MonitoringInternalClass.totalNoOfMsgsPorted);
-                string str6 = DateTime.Now.ToString() + "\tAverage processing time per message :\t" + num4;
-                string str7 = DateTime.Now.ToString() + "\tAverage processing time per call :\t" + num3;
-                m_timerMsgList.Add(str6);
-                m_timerMsgList.Add(str7);
+                double averagePerCall = MonitoringInternalClass.totalElapsedTimeDiff / MonitoringInternalClass.totalNoOfCalls;
+                double averagePerMessage = MonitoringInternalClass.totalElapsedTimeDiff / MonitoringInternalClass.totalNoOfMsgsPorted;
+                m_timerMsgList.Add(DateTime.Now.ToString() + "\tAverage processing time per message :\t" + averagePerMessage);
+                m_timerMsgList.Add(DateTime.Now.ToString() + "\tAverage processing time per call :\t" + averagePerCall);
                 WriteMessagesToFile();
             }
         }
@@ -343,19 +329,18 @@ namespace ControlDesk.BusNavigatorInterfacesCD
         /// </summary>
         void IBnDAQMonitoring.MonitoringConfigurationChanged()
         {
-            bool flag;
             try
             {
                 if ((m_MonitoringDAQInternal_COM != null) && (m_MonitoringDAQInternal_COM_LIN != null))
                 {
                     if ((m_MonitoringClients.Count >= 1) && ((m_CANMonitoringOptions != null) || (m_LINMonitoringOptions != null)))
                     {
-                        DoCANLINMonitoringClientsExist(out flag, out bool flag2);
-                        if (flag)
+                        DoCANLINMonitoringClientsExist(out bool canClientsExist, out bool linClientsExist);
+                        if (canClientsExist)
                         {
                             this.MonitoringConfigurationChanged_Internal_CAN();
                         }
-                        if (flag2)
+                        if (linClientsExist)
                         {
                             this.MonitoringConfigurationChanged_Internal_LIN();
                         }
@@ -458,7 +443,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
         /// </summary>
         bool IBnDAQMonitoring.StartMonitoring(IBnMonitoringConfig MonitoringConfig, IBnMonitoringClient MonitoringClient, IBnMonitoringInfos MonitoringPassInfos, IBnMonitoringInfos MonitoringBlockInfos)
         {
-            bool flag = false;
+            bool started = false;
             // A client must be registered, and at least one of the filter collections must be
             // given. The other one may be null, and then adds no filters.
             if (((MonitoringClient == null) || (m_MonitoringClients.Count < 1)) || ((MonitoringPassInfos == null) && (MonitoringBlockInfos == null)))
@@ -485,42 +470,42 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                         // StopMonitoring, which clears them, piles up duplicates.
                         for (int j = 0; (MonitoringPassInfos != null) && (j < MonitoringPassInfos.Count); j++)
                         {
-                            MonitoringClientWrapper.MonitoringConfig.MonitoringInfo item = new MonitoringClientWrapper.MonitoringConfig.MonitoringInfo();
-                            item.m_MaxId = MonitoringPassInfos.Item(j).MaxId;
-                            item.m_MinId = MonitoringPassInfos.Item(j).MinId;
-                            item.m_MsgDirection = MonitoringPassInfos.Item(j).MsgDirection;
-                            item.m_UniqueID = MonitoringPassInfos.Item(j).UniqueID;
-                            config.m_MonitoringPassInfos.Add(item);
+                            MonitoringClientWrapper.MonitoringConfig.MonitoringInfo passInfo = new MonitoringClientWrapper.MonitoringConfig.MonitoringInfo();
+                            passInfo.m_MaxId = MonitoringPassInfos.Item(j).MaxId;
+                            passInfo.m_MinId = MonitoringPassInfos.Item(j).MinId;
+                            passInfo.m_MsgDirection = MonitoringPassInfos.Item(j).MsgDirection;
+                            passInfo.m_UniqueID = MonitoringPassInfos.Item(j).UniqueID;
+                            config.m_MonitoringPassInfos.Add(passInfo);
                         }
                         config.m_MonitoringPassInfos.TrimExcess();
                         for (int k = 0; (MonitoringBlockInfos != null) && (k < MonitoringBlockInfos.Count); k++)
                         {
-                            MonitoringClientWrapper.MonitoringConfig.MonitoringInfo info2 = new MonitoringClientWrapper.MonitoringConfig.MonitoringInfo();
-                            info2.m_MaxId = MonitoringBlockInfos.Item(k).MaxId;
-                            info2.m_MinId = MonitoringBlockInfos.Item(k).MinId;
-                            info2.m_MsgDirection = MonitoringBlockInfos.Item(k).MsgDirection;
-                            info2.m_UniqueID = MonitoringBlockInfos.Item(k).UniqueID;
-                            config.m_MonitoringBlockInfos.Add(info2);
+                            MonitoringClientWrapper.MonitoringConfig.MonitoringInfo blockInfo = new MonitoringClientWrapper.MonitoringConfig.MonitoringInfo();
+                            blockInfo.m_MaxId = MonitoringBlockInfos.Item(k).MaxId;
+                            blockInfo.m_MinId = MonitoringBlockInfos.Item(k).MinId;
+                            blockInfo.m_MsgDirection = MonitoringBlockInfos.Item(k).MsgDirection;
+                            blockInfo.m_UniqueID = MonitoringBlockInfos.Item(k).UniqueID;
+                            config.m_MonitoringBlockInfos.Add(blockInfo);
                         }
                         config.m_MonitoringBlockInfos.TrimExcess();
-                        object obj2 = null;
+                        object value = null;
                         m_MonitoringClients[i].m_ToBeMonitored = true;
                         // Each enable path is a counter shared between clients. Starting adds 1,
                         // so the controller stays enabled while any client still holds a count.
                         for (int m = 0; m < config.m_ControllerEnablePath.Length; m++)
                         {
-                            string str = config.m_ControllerEnablePath[m];
+                            string path = config.m_ControllerEnablePath[m];
                             // Plain paths are quoted segment by segment. For example, a/b becomes
                             // "a"/"b".
-                            if (!str.StartsWith("\""))
+                            if (!path.StartsWith("\""))
                             {
-                                str = str.Insert(0, "\"");
-                                str = str.Replace("/", "\"/\"");
-                                str = str.Insert(str.Length, "\"");
+                                path = path.Insert(0, "\"");
+                                path = path.Replace("/", "\"/\"");
+                                path = path.Insert(path.Length, "\"");
                             }
-                            if (m_ValueAccess.ReadValue(out obj2, str))
+                            if (m_ValueAccess.ReadValue(out value, path))
                             {
-                                if (m_ValueAccess.WriteValue(Convert.ToInt32(obj2) + 1, str))
+                                if (m_ValueAccess.WriteValue(Convert.ToInt32(value) + 1, path))
                                 {
                                     m_MonitoringClients[i].m_ToBeMonitored = m_MonitoringClients[i].m_ToBeMonitored;
                                     continue;
@@ -534,11 +519,11 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                             m_MonitoringClients[i].m_ToBeMonitored = false;
                             return false;
                         }
-                        flag = m_MonitoringClients[i].m_ToBeMonitored;
+                        started = m_MonitoringClients[i].m_ToBeMonitored;
                         break;
                     }
                 }
-                return flag;
+                return started;
             }
             catch
             {
@@ -552,7 +537,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
         /// </summary>
         bool IBnDAQMonitoring.StopMonitoring(IBnMonitoringClient MonitoringClient)
         {
-            bool flag = false;
+            bool stopped = false;
             if ((MonitoringClient == null) || (m_MonitoringClients.Count < 1))
             {
                 return false;
@@ -570,21 +555,21 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                     {
                         m_MonitoringClients[i].m_MonitoringConfig.m_MonitoringPassInfos.Clear();
                         m_MonitoringClients[i].m_MonitoringConfig.m_MonitoringBlockInfos.Clear();
-                        object obj2 = null;
+                        object value = null;
                         m_MonitoringClients[i].m_ToBeMonitored = false;
                         for (int j = 0; j < m_MonitoringClients[i].m_MonitoringConfig.m_ControllerEnablePath.Length; j++)
                         {
-                            string str = m_MonitoringClients[i].m_MonitoringConfig.m_ControllerEnablePath[j];
-                            if (!str.StartsWith("\""))
+                            string path = m_MonitoringClients[i].m_MonitoringConfig.m_ControllerEnablePath[j];
+                            if (!path.StartsWith("\""))
                             {
-                                str = str.Insert(0, "\"");
-                                str = str.Replace("/", "\"/\"");
-                                str = str.Insert(str.Length, "\"");
+                                path = path.Insert(0, "\"");
+                                path = path.Replace("/", "\"/\"");
+                                path = path.Insert(path.Length, "\"");
                             }
-                            if (m_ValueAccess.ReadValue(out obj2, str))
+                            if (m_ValueAccess.ReadValue(out value, path))
                             {
                                 // The counter drops by 1. Going below zero is not checked.
-                                if (m_ValueAccess.WriteValue(Convert.ToInt32(obj2) - 1, str))
+                                if (m_ValueAccess.WriteValue(Convert.ToInt32(value) - 1, path))
                                 {
                                     m_MonitoringClients[i].m_ToBeMonitored = false;
                                     continue;
@@ -597,11 +582,11 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                             m_MonitoringClients[i].m_ToBeMonitored = m_MonitoringClients[i].m_ToBeMonitored;
                             return false;
                         }
-                        flag = !m_MonitoringClients[i].m_ToBeMonitored;
+                        stopped = !m_MonitoringClients[i].m_ToBeMonitored;
                         break;
                     }
                 }
-                return flag;
+                return stopped;
             }
             catch
             {
@@ -629,12 +614,12 @@ namespace ControlDesk.BusNavigatorInterfacesCD
         {
             try
             {
-                DoCANLINMonitoringClientsExist(out bool flag, out bool flag2);
-                if (flag2)
+                DoCANLINMonitoringClientsExist(out bool canClientsExist, out bool linClientsExist);
+                if (linClientsExist)
                 {
                     m_DSLINMonitoringDAQ.OnAnimationStarted();
                 }
-                if (flag)
+                if (canClientsExist)
                 {
                     m_DSCANMonitoringDAQ.OnAnimationStarted();
                 }
@@ -648,12 +633,12 @@ namespace ControlDesk.BusNavigatorInterfacesCD
         {
             try
             {
-                DoCANLINMonitoringClientsExist(out bool flag, out bool flag2);
-                if (flag2)
+                DoCANLINMonitoringClientsExist(out bool canClientsExist, out bool linClientsExist);
+                if (linClientsExist)
                 {
                     m_DSLINMonitoringDAQ.OnAnimationStopped();
                 }
-                if (flag)
+                if (canClientsExist)
                 {
                     m_DSCANMonitoringDAQ.OnAnimationStopped();
                 }
@@ -922,30 +907,30 @@ namespace ControlDesk.BusNavigatorInterfacesCD
             return true;
         }
 
-        private static void SetMonitoringOptions_Internal(IBnRTMonitoringOptions MonitoringOption, ref MonitoringOptions xxxMonitoringOptions, ref bool xxxMonitoringOptionsChanged)
+        private static void SetMonitoringOptions_Internal(IBnRTMonitoringOptions MonitoringOption, ref MonitoringOptions a_MonitoringOptions, ref bool a_MonitoringOptionsChanged)
         {
             // The options flag StartMonitoringOnDAQ mirrors the SynchronizeWithGlobalTime setting.
             // When it is set, the acquisition side starts and stops monitoring by itself, and the
             // explicit StartMonitoring and StopMonitoring calls are skipped elsewhere.
-            if (xxxMonitoringOptions.StartMonitoringOnDAQ != MonitoringOption.SynchronizeWithGlobalTime)
+            if (a_MonitoringOptions.StartMonitoringOnDAQ != MonitoringOption.SynchronizeWithGlobalTime)
             {
-                xxxMonitoringOptions.StartMonitoringOnDAQ = MonitoringOption.SynchronizeWithGlobalTime;
-                xxxMonitoringOptionsChanged = true;
+                a_MonitoringOptions.StartMonitoringOnDAQ = MonitoringOption.SynchronizeWithGlobalTime;
+                a_MonitoringOptionsChanged = true;
             }
             // Only a real change sets the changed flag. This lets a repeated identical option set
             // leave preparation alone.
             if (MonitoringOption.RingBufferType == RingBufferType.RecordCountBased)
             {
-                if (xxxMonitoringOptions.RingBufferSize != MonitoringOption.RingBufferSize)
+                if (a_MonitoringOptions.RingBufferSize != MonitoringOption.RingBufferSize)
                 {
-                    xxxMonitoringOptions.RingBufferSize = (uint)MonitoringOption.RingBufferSize;
-                    xxxMonitoringOptionsChanged = true;
+                    a_MonitoringOptions.RingBufferSize = (uint)MonitoringOption.RingBufferSize;
+                    a_MonitoringOptionsChanged = true;
                 }
             }
-            else if ((MonitoringOption.RingBufferType == RingBufferType.TimeBased) && ((((double)MonitoringOption.RingBufferTime) * RECORDS_PER_SEC) != xxxMonitoringOptions.RingBufferSize))
+            else if ((MonitoringOption.RingBufferType == RingBufferType.TimeBased) && ((((double)MonitoringOption.RingBufferTime) * RECORDS_PER_SEC) != a_MonitoringOptions.RingBufferSize))
             {
-                xxxMonitoringOptions.RingBufferSize = (uint)(MonitoringOption.RingBufferTime * RECORDS_PER_SEC);
-                xxxMonitoringOptionsChanged = true;
+                a_MonitoringOptions.RingBufferSize = (uint)(MonitoringOption.RingBufferTime * RECORDS_PER_SEC);
+                a_MonitoringOptionsChanged = true;
             }
         }
 
@@ -973,65 +958,65 @@ namespace ControlDesk.BusNavigatorInterfacesCD
             }
             else
             {
-                int num3;
+                int index;
                 // Names quoted by an earlier preparation are turned back to plain form first.
                 // Otherwise they would never match the unquoted names the client supplies.
                 if (m_CANMonitoringOptions.m_MonitoringID[0].StartsWith("\""))
                 {
-                    for (num3 = 0; num3 < m_CANMonitoringOptions.m_MonitoringID.Length; num3++)
+                    for (index = 0; index < m_CANMonitoringOptions.m_MonitoringID.Length; index++)
                     {
-                        m_CANMonitoringOptions.m_MonitoringID[num3] = m_CANMonitoringOptions.m_MonitoringID[num3].Replace("\"/\"", "/").Replace("\"", "");
-                        m_CANMonitoringOptions.m_MonitoringService[num3] = m_CANMonitoringOptions.m_MonitoringService[num3].Replace("\"/\"", "/").Replace("\"", "");
-                        m_CANMonitoringOptions.m_MonitoringData1[num3] = m_CANMonitoringOptions.m_MonitoringData1[num3].Replace("\"/\"", "/").Replace("\"", "");
-                        m_CANMonitoringOptions.m_MonitoringData2[num3] = m_CANMonitoringOptions.m_MonitoringData2[num3].Replace("\"/\"", "/").Replace("\"", "");
+                        m_CANMonitoringOptions.m_MonitoringID[index] = m_CANMonitoringOptions.m_MonitoringID[index].Replace("\"/\"", "/").Replace("\"", "");
+                        m_CANMonitoringOptions.m_MonitoringService[index] = m_CANMonitoringOptions.m_MonitoringService[index].Replace("\"/\"", "/").Replace("\"", "");
+                        m_CANMonitoringOptions.m_MonitoringData1[index] = m_CANMonitoringOptions.m_MonitoringData1[index].Replace("\"/\"", "/").Replace("\"", "");
+                        m_CANMonitoringOptions.m_MonitoringData2[index] = m_CANMonitoringOptions.m_MonitoringData2[index].Replace("\"/\"", "/").Replace("\"", "");
                     }
                 }
-                bool flag = false;
-                bool flag2 = false;
-                bool flag3 = false;
-                bool flag4 = false;
-                // Each flag becomes true if any one incoming name matches any stored name,
+                bool data1Found = false;
+                bool data2Found = false;
+                bool idFound = false;
+                bool serviceFound = false;
+                // Each found flag becomes true if any one incoming name matches any stored name,
                 // case-sensitively. A partial overlap therefore counts as a match.
-                foreach (string str in MonitoringConfig.MonitoringData1)
+                foreach (string newName in MonitoringConfig.MonitoringData1)
                 {
-                    foreach (string str2 in m_CANMonitoringOptions.m_MonitoringData1)
+                    foreach (string storedName in m_CANMonitoringOptions.m_MonitoringData1)
                     {
-                        if (string.Compare(str, str2, false) == 0)
+                        if (string.Compare(newName, storedName, false) == 0)
                         {
-                            flag = true;
+                            data1Found = true;
                             break;
                         }
                     }
                 }
-                foreach (string str3 in MonitoringConfig.MonitoringData2)
+                foreach (string newName in MonitoringConfig.MonitoringData2)
                 {
-                    foreach (string str4 in m_CANMonitoringOptions.m_MonitoringData2)
+                    foreach (string storedName in m_CANMonitoringOptions.m_MonitoringData2)
                     {
-                        if (string.Compare(str3, str4, false) == 0)
+                        if (string.Compare(newName, storedName, false) == 0)
                         {
-                            flag2 = true;
+                            data2Found = true;
                             break;
                         }
                     }
                 }
-                foreach (string str5 in MonitoringConfig.MonitoringID)
+                foreach (string newName in MonitoringConfig.MonitoringID)
                 {
-                    foreach (string str6 in m_CANMonitoringOptions.m_MonitoringID)
+                    foreach (string storedName in m_CANMonitoringOptions.m_MonitoringID)
                     {
-                        if (string.Compare(str5, str6, false) == 0)
+                        if (string.Compare(newName, storedName, false) == 0)
                         {
-                            flag3 = true;
+                            idFound = true;
                             break;
                         }
                     }
                 }
-                foreach (string str7 in MonitoringConfig.MonitoringService)
+                foreach (string newName in MonitoringConfig.MonitoringService)
                 {
-                    foreach (string str8 in m_CANMonitoringOptions.m_MonitoringService)
+                    foreach (string storedName in m_CANMonitoringOptions.m_MonitoringService)
                     {
-                        if (string.Compare(str7, str8, false) == 0)
+                        if (string.Compare(newName, storedName, false) == 0)
                         {
-                            flag4 = true;
+                            serviceFound = true;
                             break;
                         }
                     }
@@ -1039,7 +1024,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                 // If the host service id differs, or any of the four arrays has no overlap at all,
                 // the incoming names are appended. Existing names are never removed, and
                 // duplicates can build up.
-                if (((m_CANMonitoringOptions.m_HostServiceId != MonitoringConfig.HostServiceId) || !flag) || (!flag2 || !flag3 || !flag4))
+                if (((m_CANMonitoringOptions.m_HostServiceId != MonitoringConfig.HostServiceId) || !data1Found) || (!data2Found || !idFound || !serviceFound))
                 {
                     m_CANMonitoringOptions.m_HostServiceId = MonitoringConfig.HostServiceId;
                     num = 0;
@@ -1093,70 +1078,70 @@ namespace ControlDesk.BusNavigatorInterfacesCD
             }
             else
             {
-                int num3;
+                int index;
                 // Quoted names from an earlier preparation are turned back to plain form before
                 // they are compared.
                 if (m_LINMonitoringOptions.m_MonitoringID[0].StartsWith("\""))
                 {
-                    for (num3 = 0; num3 < m_LINMonitoringOptions.m_MonitoringID.Length; num3++)
+                    for (index = 0; index < m_LINMonitoringOptions.m_MonitoringID.Length; index++)
                     {
-                        m_LINMonitoringOptions.m_MonitoringID[num3] = m_LINMonitoringOptions.m_MonitoringID[num3].Replace("\"/\"", "/").Replace("\"", "");
-                        m_LINMonitoringOptions.m_MonitoringService[num3] = m_LINMonitoringOptions.m_MonitoringService[num3].Replace("\"/\"", "/").Replace("\"", "");
-                        m_LINMonitoringOptions.m_MonitoringData1[num3] = m_LINMonitoringOptions.m_MonitoringData1[num3].Replace("\"/\"", "/").Replace("\"", "");
-                        m_LINMonitoringOptions.m_MonitoringData2[num3] = m_LINMonitoringOptions.m_MonitoringData2[num3].Replace("\"/\"", "/").Replace("\"", "");
+                        m_LINMonitoringOptions.m_MonitoringID[index] = m_LINMonitoringOptions.m_MonitoringID[index].Replace("\"/\"", "/").Replace("\"", "");
+                        m_LINMonitoringOptions.m_MonitoringService[index] = m_LINMonitoringOptions.m_MonitoringService[index].Replace("\"/\"", "/").Replace("\"", "");
+                        m_LINMonitoringOptions.m_MonitoringData1[index] = m_LINMonitoringOptions.m_MonitoringData1[index].Replace("\"/\"", "/").Replace("\"", "");
+                        m_LINMonitoringOptions.m_MonitoringData2[index] = m_LINMonitoringOptions.m_MonitoringData2[index].Replace("\"/\"", "/").Replace("\"", "");
                     }
                 }
-                bool flag = false;
-                bool flag2 = false;
-                bool flag3 = false;
-                bool flag4 = false;
-                foreach (string str in MonitoringConfig.MonitoringData1)
+                bool data1Found = false;
+                bool data2Found = false;
+                bool idFound = false;
+                bool serviceFound = false;
+                foreach (string newName in MonitoringConfig.MonitoringData1)
                 {
-                    foreach (string str2 in m_LINMonitoringOptions.m_MonitoringData1)
+                    foreach (string storedName in m_LINMonitoringOptions.m_MonitoringData1)
                     {
-                        if (string.Compare(str, str2, false) == 0)
+                        if (string.Compare(newName, storedName, false) == 0)
                         {
-                            flag = true;
+                            data1Found = true;
                             break;
                         }
                     }
                 }
-                foreach (string str3 in MonitoringConfig.MonitoringData2)
+                foreach (string newName in MonitoringConfig.MonitoringData2)
                 {
-                    foreach (string str4 in m_LINMonitoringOptions.m_MonitoringData2)
+                    foreach (string storedName in m_LINMonitoringOptions.m_MonitoringData2)
                     {
-                        if (string.Compare(str3, str4, false) == 0)
+                        if (string.Compare(newName, storedName, false) == 0)
                         {
-                            flag2 = true;
+                            data2Found = true;
                             break;
                         }
                     }
                 }
-                foreach (string str5 in MonitoringConfig.MonitoringID)
+                foreach (string newName in MonitoringConfig.MonitoringID)
                 {
-                    foreach (string str6 in m_LINMonitoringOptions.m_MonitoringID)
+                    foreach (string storedName in m_LINMonitoringOptions.m_MonitoringID)
                     {
-                        if (string.Compare(str5, str6, false) == 0)
+                        if (string.Compare(newName, storedName, false) == 0)
                         {
-                            flag3 = true;
+                            idFound = true;
                             break;
                         }
                     }
                 }
-                foreach (string str7 in MonitoringConfig.MonitoringService)
+                foreach (string newName in MonitoringConfig.MonitoringService)
                 {
-                    foreach (string str8 in m_LINMonitoringOptions.m_MonitoringService)
+                    foreach (string storedName in m_LINMonitoringOptions.m_MonitoringService)
                     {
-                        if (string.Compare(str7, str8, false) == 0)
+                        if (string.Compare(newName, storedName, false) == 0)
                         {
-                            flag4 = true;
+                            serviceFound = true;
                             break;
                         }
                     }
                 }
                 // A host service id other than the fixed LIN one, or any array with no overlap,
                 // appends the incoming names.
-                if (((m_LINMonitoringOptions.m_HostServiceId != LIN_HOSTSERVICEID) || !flag) || (!flag2 || !flag3 || !flag4))
+                if (((m_LINMonitoringOptions.m_HostServiceId != LIN_HOSTSERVICEID) || !data1Found) || (!data2Found || !idFound || !serviceFound))
                 {
                     m_LINMonitoringOptions.m_HostServiceId = LIN_HOSTSERVICEID;
                     num = 0;
@@ -1221,22 +1206,22 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                 {
                     using (StreamWriter writer = new StreamWriter(logFile))
                     {
-                        foreach (string str in m_timerMsgList)
+                        foreach (string line in m_timerMsgList)
                         {
-                            writer.WriteLine(str);
+                            writer.WriteLine(line);
                         }
                         writer.Close();
                     }
                 }
                 else
                 {
-                    using (StreamWriter writer2 = File.CreateText(logFile))
+                    using (StreamWriter writer = File.CreateText(logFile))
                     {
-                        foreach (string str2 in m_timerMsgList)
+                        foreach (string line in m_timerMsgList)
                         {
-                            writer2.WriteLine(str2);
+                            writer.WriteLine(line);
                         }
-                        writer2.Close();
+                        writer.Close();
                     }
                 }
             }
@@ -1261,17 +1246,17 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                 m_MonitoringClients[i].m_CurrentlyMonitored = false;
                 for (int j = 0; j < m_MonitoringClients[i].m_MonitoringConfig.m_ControllerEnablePath.Length; j++)
                 {
-                    string str = m_MonitoringClients[i].m_MonitoringConfig.m_ControllerEnablePath[j];
+                    string path = m_MonitoringClients[i].m_MonitoringConfig.m_ControllerEnablePath[j];
                     // Plain paths get the same per-segment quoting the value accessor sees in
                     // StartMonitoring and StopMonitoring.
-                    if (!str.StartsWith("\""))
+                    if (!path.StartsWith("\""))
                     {
-                        str = str.Insert(0, "\"");
-                        str = str.Replace("/", "\"/\"");
-                        str = str.Insert(str.Length, "\"");
+                        path = path.Insert(0, "\"");
+                        path = path.Replace("/", "\"/\"");
+                        path = path.Insert(path.Length, "\"");
                     }
                     // The write result is ignored, so one failed reset does not stop the others.
-                    m_ValueAccess.WriteValue(0, str);
+                    m_ValueAccess.WriteValue(0, path);
                 }
             }
         }
