@@ -43,8 +43,8 @@ namespace ControlDesk.BusNavigatorInterfacesCD
         private static BusNavigatorMonitoringDaqCD m_BusNavigatorMonitoringDaqCD = null;
         internal static Stopwatch m_stopwatch = new Stopwatch();
         internal static Stopwatch m_stpwtchDAQDateProcessing = new Stopwatch();
-        private static double elapsedTimeDiff = (double)0;
-        internal static double totalElapsedTimeDiff = (double)0;
+        private static double elapsedTimeDiff = 0.0;
+        internal static double totalElapsedTimeDiff = 0.0;
         internal static long totalNoOfCalls = 0;
         internal static long totalNoOfMsgsPorted = 0;
         /// <summary>
@@ -257,7 +257,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
         /// </summary>
         bool IMonitoringDAQInternal_dNET.OnCompleteCANDAQDataFetch()
         {
-            elapsedTimeDiff = (double)m_stopwatch.ElapsedTicks / (double)ticksPerMicrosec;
+            elapsedTimeDiff = m_stopwatch.ElapsedTicks / ticksPerMicrosec;
             m_stopwatch.Reset(); m_stopwatch.Start();
             totalNoOfCalls++;
             BusNavigatorMonitoringDaqCD.m_timerMsgList.Add(DateTime.Now + "\tCall from COM DAQ at :\t" + elapsedTimeDiff);
@@ -269,7 +269,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
 
         bool IMonitoringDAQInternal_dNET.OnCompleteLINDAQDataFetch()
         {
-            elapsedTimeDiff = (double)m_stopwatch.ElapsedTicks / (double)ticksPerMicrosec;
+            elapsedTimeDiff = m_stopwatch.ElapsedTicks / ticksPerMicrosec;
             m_stopwatch.Reset(); m_stopwatch.Start();
             totalNoOfCalls++;
             BusNavigatorMonitoringDaqCD.m_timerMsgList.Add(DateTime.Now + "\tCall from COM DAQ at :\t" + elapsedTimeDiff);
@@ -360,9 +360,6 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                     // history.
                     if (prevMsgsCount == 0)
                     {
-                        // The predicate is created once but captures the variable i, so each
-                        // FindAll call compares against the current tempMsgList[i].
-                        Predicate<MsgIDnTimestamp> condition = null;
                         {
                             List<MsgIDnTimestamp> tempMsgList = new List<MsgIDnTimestamp>(l_iNumberOfMessages);
                             for (int nMsgs = 0; nMsgs < l_iNumberOfMessages; nMsgs++)
@@ -378,14 +375,9 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                             List<MsgIDnTimestamp> listUniqueMsgs = new List<MsgIDnTimestamp>(l_iNumberOfMessages);
                             while (i < tempMsgList.Count)
                             {
-                                List<MsgIDnTimestamp> tempLIstVar = tempMsgList;
-                                if (condition == null)
-                                {
-                                    // A group is every entry with the same ID and the same
-                                    // controller, regardless of timestamp.
-                                    condition = m => m.ID == tempMsgList[i].ID && m.ControllerID == tempMsgList[i].ControllerID;
-                                }
-                                listUniqueMsgs = tempLIstVar.FindAll(condition);
+                                // A group is every entry with the same ID and the same
+                                // controller, regardless of timestamp.
+                                listUniqueMsgs = tempMsgList.FindAll(m => m.ID == tempMsgList[i].ID && m.ControllerID == tempMsgList[i].ControllerID);
                                 // FindAll returns the same MsgIDnTimestamp objects, since setting
                                 // DeltaTime through the list indexer only compiles for a class.
                                 // Writing DeltaTime here therefore also updates the entries in
@@ -394,7 +386,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                                 // The oldest frame of each group has no predecessor in this batch
                                 // and gets zero. For example, ID 0x10 at 1.0, 1.5 and 2.5 gets 0,
                                 // 0.5 and 1.0.
-                                listUniqueMsgs[0].DeltaTime = (double)0;
+                                listUniqueMsgs[0].DeltaTime = 0.0;
                                 int j;
                                 for (j = 0; j < listUniqueMsgs.Count - 1; j++)
                                 {
@@ -440,7 +432,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                                         msg.ControllerID == l_ArrMessageStruct[nMsg].CANUniqueId &&
                                         msg.Timestamp == l_ArrMessageStruct[nMsg].Timestamp)
                                     {
-                                        l_ArrMessageStruct[nMsg].DeltaTime = (double)msg.DeltaTime;
+                                        l_ArrMessageStruct[nMsg].DeltaTime = msg.DeltaTime;
                                         break;
                                     }
                                 }
@@ -555,7 +547,7 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                         // Bits 17 to 24 of the service word identify the controller. For example,
                         // 0x00060000 gives 3.
                         l_ArrMessageStruct[i].CANUniqueId = (l_MsgService[i] >> 17) & 0xFF;
-                        l_ArrMessageStruct[i].DeltaTime = (double)0;
+                        l_ArrMessageStruct[i].DeltaTime = 0.0;
                         l_ArrMessageStruct[i].BusType = ProtocolType.CAN;
                         l_ArrMessageStruct[i].TypeOfFrame = ContentType.Undefined;
                         // The byte cast keeps only the low 8 bits of the shifted value, so the
@@ -583,10 +575,10 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                         l_ArrMessageStruct[i].Direction = (Direction)((l_MsgIDs[i] >> 20) & 0x0001); // & 0x00100000
                         // Unlike CAN, the LIN controller is read from service bits 16 to 23.
                         l_ArrMessageStruct[i].CANUniqueId = (l_MsgService[i] >> 16) & 0xFF;   //&00FF0000
-                        l_ArrMessageStruct[i].DeltaTime = (double)0;
+                        l_ArrMessageStruct[i].DeltaTime = 0.0;
                         l_ArrMessageStruct[i].BusType = ProtocolType.LIN;
                         // Bit 30 of the ID word selects the content type, 0 or 1.
-                        l_ArrMessageStruct[i].TypeOfFrame = (ContentType)(int)((l_MsgIDs[i] >> 30) & 0x0001); //& 0x40000000
+                        l_ArrMessageStruct[i].TypeOfFrame = (ContentType)((l_MsgIDs[i] >> 30) & 0x0001); //& 0x40000000
                         l_ArrMessageStruct[i].DLC = (byte)((l_MsgService[i]) & 0xFF); //0x000000FF = 0000 0000 0000 0000 0000 0000 1111 1111
                         // ID-word bits 16 to 21 each add one status flag, in bit order.
                         List<FrameStatus> ListStatus = new List<FrameStatus>();
@@ -911,12 +903,12 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                         { return m1.Timestamp.CompareTo(m2.Timestamp); });
                         BusNavigatorMonitoringDaqCD.m_MonitoringClients[MonitoringClientsCounter].m_IBnMonitoringClient.OnNewMessages(BusNavigatorMonitoringDaqCD.m_MonitoringClients[MonitoringClientsCounter].m_DAQMonitoringMsg);
 
-                        BusNavigatorMonitoringDaqCD.m_timerMsgList.Add(DateTime.Now + "\tOnNewMessages called  at :\t" + (double)m_stopwatch.ElapsedTicks / (double)ticksPerMicrosec);
+                        BusNavigatorMonitoringDaqCD.m_timerMsgList.Add(DateTime.Now + "\tOnNewMessages called  at :\t" + m_stopwatch.ElapsedTicks / ticksPerMicrosec);
                         totalNoOfMsgsPorted += BusNavigatorMonitoringDaqCD.m_MonitoringClients[MonitoringClientsCounter].m_DAQMonitoringMsg.Count;
                         // Diagnostic figures only. The time is counted from the stopwatch restart
                         // in the last COM completion call, in microseconds, and the message count
                         // sums all monitors.
-                        elapsedTimeDiff = ((double)m_stopwatch.ElapsedTicks / (double)ticksPerMicrosec) - elapsedTimeDiff;
+                        elapsedTimeDiff = (m_stopwatch.ElapsedTicks / ticksPerMicrosec) - elapsedTimeDiff;
                         totalElapsedTimeDiff += elapsedTimeDiff;
                         BusNavigatorMonitoringDaqCD.m_timerMsgList.Add(DateTime.Now + " \tTime difference :\t\t" + elapsedTimeDiff);
                         BusNavigatorMonitoringDaqCD.m_timerMsgList.Add(DateTime.Now + " \tMessages transported :\t\t\t" + BusNavigatorMonitoringDaqCD.m_MonitoringClients[MonitoringClientsCounter].m_DAQMonitoringMsg.Count);
