@@ -102,8 +102,9 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                     // This merges the client's names into the shared CAN options before preparing.
                     // The order matters, because preparation reads the merged arrays.
                     UpdateCANMonitoringOptions(MonitoringConfig);
-                    if (m_CANMonitoringOptionsChanged && !m_MonitoringDAQInternal_COM.MonitoringIsRunning && !PrepareForCANMonitoring())
+                    if (m_CANMonitoringOptionsChanged && !m_MonitoringDAQInternal_COM.MonitoringIsRunning)
                     {
+                        PrepareForCANMonitoring();
                     }
                 }
                 else if (MonitoringConfig.BusType == BusType.LIN)
@@ -507,7 +508,6 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                             {
                                 if (m_ValueAccess.WriteValue(Convert.ToInt32(value) + 1, path))
                                 {
-                                    m_MonitoringClients[i].m_ToBeMonitored = m_MonitoringClients[i].m_ToBeMonitored;
                                     continue;
                                 }
                                 // A failed read or write stops the loop with the client marked not
@@ -576,10 +576,8 @@ namespace ControlDesk.BusNavigatorInterfacesCD
                                 }
                                 // On failure the method returns false without restoring counters
                                 // already decremented.
-                                m_MonitoringClients[i].m_ToBeMonitored = m_MonitoringClients[i].m_ToBeMonitored;
                                 return false;
                             }
-                            m_MonitoringClients[i].m_ToBeMonitored = m_MonitoringClients[i].m_ToBeMonitored;
                             return false;
                         }
                         stopped = !m_MonitoringClients[i].m_ToBeMonitored;
