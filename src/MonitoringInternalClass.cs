@@ -717,37 +717,37 @@ namespace ControlDesk.BusNavigatorInterfacesCD
         /// </summary>
         private DAQMonitoringMsg[] CopyCANQueueToArrayMessage()
         {
-            DAQMonitoringMsg[] m_DAQMonitoringArrMsg = null;
+            DAQMonitoringMsg[] l_DAQMonitoringArrMsg = null;
             int iElementCount = 0;
             lock (CANLocker)
             {
                 if (m_CANMessageQueue.Count > 0)
                 {
-                    m_DAQMonitoringArrMsg = new DAQMonitoringMsg[m_CANMessageQueue.Count];
+                    l_DAQMonitoringArrMsg = new DAQMonitoringMsg[m_CANMessageQueue.Count];
                     while (m_CANMessageQueue.Count > 0)
                     {
-                        m_DAQMonitoringArrMsg[iElementCount++] = m_CANMessageQueue.Dequeue();
+                        l_DAQMonitoringArrMsg[iElementCount++] = m_CANMessageQueue.Dequeue();
                     }
                 }
             }
-            return m_DAQMonitoringArrMsg;
+            return l_DAQMonitoringArrMsg;
         }
         private DAQMonitoringMsg[] CopyLINQueueToArrayMessage()
         {
-            DAQMonitoringMsg[] m_DAQMonitoringArrMsg = null;
+            DAQMonitoringMsg[] l_DAQMonitoringArrMsg = null;
             int iElementCount = 0;
             lock (LINLocker)
             {
                 if (m_LINMessageQueue.Count > 0)
                 {
-                    m_DAQMonitoringArrMsg = new DAQMonitoringMsg[m_LINMessageQueue.Count];
+                    l_DAQMonitoringArrMsg = new DAQMonitoringMsg[m_LINMessageQueue.Count];
                     while (m_LINMessageQueue.Count > 0)
                     {
-                        m_DAQMonitoringArrMsg[iElementCount++] = m_LINMessageQueue.Dequeue();
+                        l_DAQMonitoringArrMsg[iElementCount++] = m_LINMessageQueue.Dequeue();
                     }
                 }
             }
-            return m_DAQMonitoringArrMsg;
+            return l_DAQMonitoringArrMsg;
         }
 
         /// <summary>
